@@ -1,0 +1,37 @@
+using System;
+using PrognosisRemoteLoader;
+
+// A component as a host hands one in: created by name in another AppDomain, called by name.
+public class Greeter : MarshalByRefObject, IRemoteInterface
+{
+    private readonly string greeting;
+
+    public Greeter(string greeting)
+    {
+        this.greeting = greeting;
+    }
+
+    public string Greet(string name)
+    {
+        return greeting + ", " + name;
+    }
+
+    public object Invoke(string lcMethod, object[] Parameters)
+    {
+        return GetType().GetMethod(lcMethod).Invoke(this, Parameters);
+    }
+}
+
+internal static class Program
+{
+    private static void Main()
+    {
+        AppDomain domain = AppDomain.CreateDomain("components");
+        Type factoryType = typeof(RemoteLoaderFactory);
+        var factory = (RemoteLoaderFactory)domain.CreateInstanceFromAndUnwrap(factoryType.Assembly.Location, factoryType.FullName);
+        string file = typeof(Greeter).Assembly.Location;
+        IRemoteInterface greeter = factory.Create(file, "greeter", new object[] { "Hello" });
+        Console.WriteLine(greeter.Invoke("Greet", new object[] { "world" }));
+        Console.WriteLine(factory.Create(file, "Missing", new object[0]) == null ? "Missing: null" : "Missing: found");
+    }
+}
