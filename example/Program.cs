@@ -24,7 +24,7 @@ public class Greeter : MarshalByRefObject, IRemoteInterface
 
 internal static class Program
 {
-    private static void Main()
+    private static unsafe void Main()
     {
         AppDomain domain = AppDomain.CreateDomain("components");
         Type factoryType = typeof(RemoteLoaderFactory);
@@ -33,5 +33,16 @@ internal static class Program
         IRemoteInterface greeter = factory.Create(file, "greeter", new object[] { "Hello" });
         Console.WriteLine(greeter.Invoke("Greet", new object[] { "world" }));
         Console.WriteLine(factory.Create(file, "Missing", new object[0]) == null ? "Missing: null" : "Missing: found");
+
+        StringTokenizerW tokenizer;
+        Module1.InitStringTokenizer(&tokenizer, ",a,,bc,d", ",");
+        for (int* span = (int*)&tokenizer; ((byte*)&tokenizer)[12] == 0; Module1.NextToken(&tokenizer, 0))
+        {
+            Console.Write("(" + span[1] + "," + span[2] + ") ");
+        }
+        std.p text, find, with;
+        Module1.InitString(&text, "banana");
+        int count = Module1.ReplaceAll(&text, Module1.InitString(&find, "an"), Module1.InitString(&with, "AN!"));
+        Console.WriteLine("\n" + new string(Module1.bmm(&text)) + " " + count);
     }
 }
