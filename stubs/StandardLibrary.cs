@@ -65,10 +65,15 @@ internal unsafe partial class Module1
         return new string(s->text, 0, s->size, latin1);
     }
 
+    private static string Chars(std.ef* s)
+    {
+        return new string(s->text, 0, s->size);
+    }
+
     // find_first_not_of
     internal static uint box(std.ef* s, std.ef* set, uint pos)
     {
-        string chars = new string(set->text, 0, set->size);
+        string chars = Chars(set);
         for (uint i = pos; i < s->size; i++)
         {
             if (chars.IndexOf(s->text[i]) < 0)
@@ -82,7 +87,7 @@ internal unsafe partial class Module1
     // find_first_of
     internal static uint bow(std.ef* s, std.ef* set, uint pos)
     {
-        return pos < s->size ? (uint)new string(s->text, 0, s->size).IndexOfAny(new string(set->text, 0, set->size).ToCharArray(), (int)pos) : npos;
+        return pos < s->size ? (uint)Chars(s).IndexOfAny(Chars(set).ToCharArray(), (int)pos) : npos;
     }
 
     internal static uint bnf(std.p* s, std.p* set, uint pos)
