@@ -40,9 +40,9 @@ internal static class Program
         {
             Console.Write("(" + span[1] + "," + span[2] + ") ");
         }
-        std.p text, find, with;
+        std.@string text, find, with;
         Module1.InitString(&text, "banana");
         int count = Module1.ReplaceAll(&text, Module1.InitString(&find, "an"), Module1.InitString(&with, "AN!"));
-        Console.WriteLine("\n" + new string(Module1.bmm(&text)) + " " + count);
+        Console.WriteLine("\n" + new string(Module1.CStr(&text)) + " " + count);
     }
 }

@@ -1,6 +1,6 @@
-// Stand-in for the C++ standard library pieces that Module1 calls: std::string (p), std::wstring
-// (ef), the checked iterators (fa, fj, _Iterator_base_secure), std::fpos (x), string::npos (aci)
-// and fpos's default state (acg). Texts live in unmanaged memory; the types keep their 32-bit sizes.
+// Stand-in for the C++ standard library pieces that Module1 calls: std::string, std::wstring, the
+// checked iterators, std::fpos, string::npos and fpos's default state. Texts live in unmanaged
+// memory; the types keep their 32-bit sizes.
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -8,50 +8,49 @@ using System.Text;
 namespace std
 {
     [StructLayout(LayoutKind.Sequential, Size = 28)]
-    internal unsafe struct ef { internal char* text; internal int size; }
+    internal unsafe struct wstring { internal char* text; internal int size; }
 
     [StructLayout(LayoutKind.Sequential, Size = 28)]
-    internal unsafe struct p { internal sbyte* text; internal int size; }
+    internal unsafe struct @string { internal sbyte* text; internal int size; }
 
     // The container (0: none; -4: checks off), then the position.
     [StructLayout(LayoutKind.Sequential, Size = 8)]
-    internal struct fa { internal int container; internal int position; }
+    internal struct const_iterator { internal int container; internal int position; }
 
     [StructLayout(LayoutKind.Sequential, Size = 8)]
-    internal struct fj { }
+    internal struct iterator { }
 
     [StructLayout(LayoutKind.Sequential, Size = 8)]
     internal struct _Iterator_base_secure { }
 
     [StructLayout(LayoutKind.Sequential, Size = 24)]
-    internal struct x { }
+    internal struct fpos { }
 }
 
 internal unsafe partial class Module1
 {
-    internal const uint npos = uint.MaxValue;
-    internal static readonly uint* aci = (uint*)Marshal.AllocHGlobal(4);
-    internal const int acg = 0;
+    internal static readonly uint* npos = (uint*)Marshal.AllocHGlobal(4);
+    internal const int defaultState = 0;
     private static readonly Encoding latin1 = Encoding.GetEncoding(28591);
 
     static Module1()
     {
-        *aci = npos;
+        *npos = uint.MaxValue;
     }
 
-    internal static std.ef* InitWideString(std.ef* s, string text)
+    internal static std.wstring* InitWideString(std.wstring* s, string text)
     {
         s->text = (char*)Marshal.StringToHGlobalUni(text);
         s->size = text.Length;
         return s;
     }
 
-    internal static std.p* InitString(std.p* s, string text)
+    internal static std.@string* InitString(std.@string* s, string text)
     {
         return Assign(s, Encoding.Default.GetBytes(text));
     }
 
-    private static std.p* Assign(std.p* s, byte[] text)
+    private static std.@string* Assign(std.@string* s, byte[] text)
     {
         s->text = (sbyte*)Marshal.AllocHGlobal(text.Length + 1);
         Marshal.Copy(text, 0, (IntPtr)s->text, text.Length);
@@ -60,18 +59,17 @@ internal unsafe partial class Module1
     }
 
     // Each byte of a narrow text as one character.
-    private static string Chars(std.p* s)
+    private static string Chars(std.@string* s)
     {
         return new string(s->text, 0, s->size, latin1);
     }
 
-    private static string Chars(std.ef* s)
+    private static string Chars(std.wstring* s)
     {
         return new string(s->text, 0, s->size);
     }
 
-    // find_first_not_of
-    internal static uint box(std.ef* s, std.ef* set, uint pos)
+    internal static uint FindFirstNotOf(std.wstring* s, std.wstring* set, uint pos)
     {
         string chars = Chars(set);
         for (uint i = pos; i < s->size; i++)
@@ -81,54 +79,49 @@ internal unsafe partial class Module1
                 return i;
             }
         }
-        return npos;
+        return *npos;
     }
 
-    // find_first_of
-    internal static uint bow(std.ef* s, std.ef* set, uint pos)
+    internal static uint FindFirstOf(std.wstring* s, std.wstring* set, uint pos)
     {
-        return pos < s->size ? (uint)Chars(s).IndexOfAny(Chars(set).ToCharArray(), (int)pos) : npos;
+        return pos < s->size ? (uint)Chars(s).IndexOfAny(Chars(set).ToCharArray(), (int)pos) : *npos;
     }
 
-    internal static uint bnf(std.p* s, std.p* set, uint pos)
+    internal static uint FindFirstOf(std.@string* s, std.@string* set, uint pos)
     {
-        return pos < s->size ? (uint)Chars(s).IndexOfAny(Chars(set).ToCharArray(), (int)pos) : npos;
+        return pos < s->size ? (uint)Chars(s).IndexOfAny(Chars(set).ToCharArray(), (int)pos) : *npos;
     }
 
-    // find
-    internal static uint bpb(std.p* s, std.p* what, uint pos)
+    internal static uint Find(std.@string* s, std.@string* what, uint pos)
     {
-        return pos <= s->size ? (uint)Chars(s).IndexOf(Chars(what), (int)pos, StringComparison.Ordinal) : npos;
+        return pos <= s->size ? (uint)Chars(s).IndexOf(Chars(what), (int)pos, StringComparison.Ordinal) : *npos;
     }
 
-    // replace
-    internal static std.p* boz(std.p* s, uint pos, uint count, std.p* with)
+    internal static std.@string* Replace(std.@string* s, uint pos, uint count, std.@string* with)
     {
         string text = Chars(s).Remove((int)pos, (int)count).Insert((int)pos, Chars(with));
         Marshal.FreeHGlobal((IntPtr)s->text);
         return Assign(s, latin1.GetBytes(text));
     }
 
-    // size
-    internal static uint bns(std.p* s)
+    internal static uint Size(std.@string* s)
     {
         return (uint)s->size;
     }
 
     // c_str
-    internal static sbyte* bmm(std.p* s)
+    internal static sbyte* CStr(std.@string* s)
     {
         return s->text;
     }
 
-    // _Has_container
-    internal static bool bdk(std._Iterator_base_secure* iterator)
+    internal static bool HasContainer(std._Iterator_base_secure* iterator)
     {
         return *(int*)iterator != 0;
     }
 
     // checked operator++
-    internal static std.fa* blz(std.fa* iterator)
+    internal static std.const_iterator* Increment(std.const_iterator* iterator)
     {
         if (iterator->container == 0)
         {

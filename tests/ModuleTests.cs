@@ -37,28 +37,28 @@ public unsafe class ModuleTests
         Assert.Equal("(0,1)(2,-1)", Walk(&tokenizer));
     }
 
-    private static std.p* Text(string text)
+    private static std.@string* Text(string text)
     {
-        return Module1.InitString((std.p*)Marshal.AllocHGlobal(sizeof(std.p)), text);
+        return Module1.InitString((std.@string*)Marshal.AllocHGlobal(sizeof(std.@string)), text);
     }
 
     [Fact]
     public void ReplacesEveryOccurrenceOnceAndCounts()
     {
-        std.p* text = Text("banana");
+        std.@string* text = Text("banana");
         Assert.Equal(2, Module1.ReplaceAll(text, Text("an"), Text("AN!")));
-        Assert.Equal("bAN!AN!a", new string(Module1.bmm(text)));
+        Assert.Equal("bAN!AN!a", new string(Module1.CStr(text)));
         text = Text("a");
         Assert.Equal(1, Module1.ReplaceAll(text, Text("a"), Text("aa")));
-        Assert.Equal("aa", new string(Module1.bmm(text)));
+        Assert.Equal("aa", new string(Module1.CStr(text)));
     }
 
     [Fact]
     public void ReplacesEachOfASetOfCharacters()
     {
-        std.p* text = Text("a-b_c");
+        std.@string* text = Text("a-b_c");
         Assert.Equal(2, Module1.ReplaceAllChars(text, Text("-_"), Text("..")));
-        Assert.Equal("a..b..c", new string(Module1.bmm(text)));
+        Assert.Equal("a..b..c", new string(Module1.CStr(text)));
     }
 
     [Fact]
@@ -72,20 +72,20 @@ public unsafe class ModuleTests
     [Fact]
     public void ComparesAndAdvancesCheckedIterators()
     {
-        std.fa first = new std.fa { container = 1, position = 0 }, second = new std.fa { container = 1, position = 1 };
+        std.const_iterator first = new std.const_iterator { container = 1, position = 0 }, second = new std.const_iterator { container = 1, position = 1 };
         Assert.True(Module1.IteratorNotEqual(&first, &second));
-        Module1.IteratorIncrement((std.fj*)&first);
+        Module1.IteratorIncrement((std.iterator*)&first);
         Assert.True(Module1.IteratorEqual(&first, &second));
     }
 
     [Fact]
     public void IteratorsOfNoOrOtherContainersAreInvalidUnlessChecksAreOff()
     {
-        std.fa* mine = stackalloc[] { new std.fa { container = 1 }, new std.fa { container = 2 }, new std.fa(), new std.fa { container = -4 } };
-        std.fa* other = mine + 1, none = mine + 2, checksOff = mine + 3;
+        std.const_iterator* mine = stackalloc[] { new std.const_iterator { container = 1 }, new std.const_iterator { container = 2 }, new std.const_iterator(), new std.const_iterator { container = -4 } };
+        std.const_iterator* other = mine + 1, none = mine + 2, checksOff = mine + 3;
         Assert.Throws<ArgumentException>(() => Module1.IteratorEqual(mine, other));
         Assert.Throws<ArgumentException>(() => Module1.IteratorEqual(none, none));
-        Assert.Throws<ArgumentException>(() => Module1.IteratorIncrement((std.fj*)none));
+        Assert.Throws<ArgumentException>(() => Module1.IteratorIncrement((std.iterator*)none));
         Assert.True(Module1.IteratorEqual(checksOff, other));
     }
 
@@ -95,7 +95,7 @@ public unsafe class ModuleTests
         char* wide = stackalloc char[8];
         sbyte* narrow = (sbyte*)Marshal.StringToHGlobalAnsi("text");
         Assert.Equal(4u, Module1.CopyMultiByteToWide(&wide, narrow, 8));
-        Assert.Equal(2u, Module1.ConvertMultiByteToWide(&wide, Module1.bmm(Text("TE")), 2));
+        Assert.Equal(2u, Module1.ConvertMultiByteToWide(&wide, Module1.CStr(Text("TE")), 2));
         Assert.Equal(4u, Module1.CopyWideToMultiByte(&narrow, wide, 8));
         Assert.Equal("TExt", new string(narrow));
     }
@@ -104,7 +104,7 @@ public unsafe class ModuleTests
     public void SetsAFilePosition()
     {
         int* position = stackalloc[] { -1, -1, -1, -1, -1, -1 };
-        Module1.InitFilePosition((std.x*)position, 42);
+        Module1.InitFilePosition((std.fpos*)position, 42);
         Assert.Equal(new[] { 42, 0, 0, 0 }, new[] { position[0], position[2], position[3], position[4] });
     }
 }

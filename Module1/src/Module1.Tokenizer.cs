@@ -16,16 +16,16 @@ internal partial class Module1
     {
         byte* fields = (byte*)tokenizer;
         *(int*)fields = text.Length;
-        InitWideString((std.ef*)(fields + 16), text);
-        InitWideString((std.ef*)(fields + 44), delimiters);
+        InitWideString((std.wstring*)(fields + 16), text);
+        InitWideString((std.wstring*)(fields + 44), delimiters);
         fields[72] = fields[73] = fields[74] = 0;
-        bln(tokenizer);
+        Reset(tokenizer);
         return tokenizer;
     }
 
     // Puts the tokenizer on its first token, found with the current switches, and clears the flag
     // byte that NextToken sets when it starts from the end of -1.
-    internal static unsafe void bln(StringTokenizerW* tokenizer)
+    internal static unsafe void Reset(StringTokenizerW* tokenizer)
     {
         *(int*)((byte*)tokenizer + 8) = -1;
         NextToken(tokenizer, 0);

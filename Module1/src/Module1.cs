@@ -12,14 +12,14 @@ internal partial class Module1
         {
             *(sbyte*)(fields + 12) = 1;
         }
-        std.ef* source = (std.ef*)(fields + 16);
-        std.ef* delimiters = (std.ef*)(fields + 44);
+        std.wstring* source = (std.wstring*)(fields + 16);
+        std.wstring* delimiters = (std.wstring*)(fields + 44);
         // Byte 73 is the skip-empty-tokens switch set by SetSkipEmptyTokens; when on, the next
-        // start comes from box searching past the delimiter instead of taking the character right
+        // start comes from FindFirstNotOf searching past the delimiter instead of taking the character right
         // after it.
         if (fields[73] != 0)
         {
-            *start = (int)box(source, delimiters, (uint)(*end + 1));
+            *start = (int)FindFirstNotOf(source, delimiters, (uint)(*end + 1));
         }
         else
         {
@@ -27,7 +27,7 @@ internal partial class Module1
         }
         if (*start >= 0 && *start < *length)
         {
-            *end = (int)bow(source, delimiters, (uint)*start);
+            *end = (int)FindFirstOf(source, delimiters, (uint)*start);
             // A missing or out-of-range end runs the token to the end of the text, but only when
             // byte 74 (require terminator) is off.
             if ((*end < 0 || *end > *length) && fields[74] == 0)
@@ -44,12 +44,12 @@ internal partial class Module1
 
     internal static unsafe StringTokenizerW* SetIncludeDelimiters(StringTokenizerW* tokenizer, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool enable)
     {
-        // The tokenizer is reset through bln only when the flag changes, so setting the same value
+        // The tokenizer is reset only when the flag changes, so setting the same value
         // again keeps the current position.
         if (*((byte*)tokenizer + 72) != (enable ? 1 : 0))
         {
             *(bool*)((byte*)tokenizer + 72) = enable;
-            bln(tokenizer);
+            Reset(tokenizer);
         }
         return tokenizer;
     }
@@ -65,79 +65,79 @@ internal partial class Module1
         if (*((byte*)tokenizer + 74) != (enable ? 1 : 0))
         {
             *(bool*)((byte*)tokenizer + 74) = enable;
-            bln(tokenizer);
+            Reset(tokenizer);
         }
         return tokenizer;
     }
 
-    internal static unsafe int ReplaceAll(std.p* text, std.p* find, std.p* replace)
+    internal static unsafe int ReplaceAll(std.@string* text, std.@string* find, std.@string* replace)
     {
         int position = 0;
         int count = 0;
         while (true)
         {
-            uint found = bpb(text, find, (uint)position);
-            // The loop stops when the search result equals the value held at aci.
-            if ((int)found == *(int*)aci)
+            uint found = Find(text, find, (uint)position);
+            // The loop stops when the search result equals npos.
+            if ((int)found == *(int*)npos)
             {
                 break;
             }
-            boz(text, found, bns(find), replace);
+            Replace(text, found, Size(find), replace);
             // The search resumes after the inserted text, so a replacement that contains the
             // searched text is not matched again. For example, replacing "a" with "aa" in "a"
             // gives "aa" and a count of 1.
-            position = (int)(found + bns(replace));
+            position = (int)(found + Size(replace));
             count++;
         }
         return count;
     }
 
-    internal static unsafe int ReplaceAllChars(std.p* text, std.p* find, std.p* replace)
+    internal static unsafe int ReplaceAllChars(std.@string* text, std.@string* find, std.@string* replace)
     {
         int position = 0;
         int count = 0;
         while (true)
         {
-            uint found = bnf(text, find, (uint)position);
-            if ((int)found == *(int*)aci)
+            uint found = FindFirstOf(text, find, (uint)position);
+            if ((int)found == *(int*)npos)
             {
                 break;
             }
             // Only one character is replaced at each match, whichever of the listed characters was
             // found.
-            boz(text, found, 1u, replace);
-            position = (int)(found + bns(replace));
+            Replace(text, found, 1u, replace);
+            position = (int)(found + Size(replace));
             count++;
         }
         return count;
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool LessNoCase(StringCompareNoCase* comparer, std.p* one, std.p* two)
+    internal static unsafe bool LessNoCase(StringCompareNoCase* comparer, std.@string* one, std.@string* two)
     {
-        int result = _tcsicmp(bmm(one), bmm(two));
+        int result = _tcsicmp(CStr(one), CStr(two));
         return result < 0;
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool IteratorNotEqual(std.fa* iterator, std.fa* _Right)
+    internal static unsafe bool IteratorNotEqual(std.const_iterator* iterator, std.const_iterator* _Right)
     {
         return !IteratorEqual(iterator, _Right);
     }
 
-    internal static unsafe std.fj* IteratorIncrement(std.fj* iterator)
+    internal static unsafe std.iterator* IteratorIncrement(std.iterator* iterator)
     {
-        blz((std.fa*)iterator);
+        Increment((std.const_iterator*)iterator);
         return iterator;
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static unsafe bool IteratorEqual(std.fa* iterator, std.fa* _Right)
+    internal static unsafe bool IteratorEqual(std.const_iterator* iterator, std.const_iterator* _Right)
     {
         // The container checks run only when the first field is not -4.
         if (*(int*)iterator != -4)
         {
-            if (!bdk((std._Iterator_base_secure*)iterator) || !IsSameContainer((std._Iterator_base_secure*)iterator, (std._Iterator_base_secure*)_Right))
+            if (!HasContainer((std._Iterator_base_secure*)iterator) || !IsSameContainer((std._Iterator_base_secure*)iterator, (std._Iterator_base_secure*)_Right))
             {
                 _invalid_parameter_noinfo();
             }
@@ -177,11 +177,11 @@ internal partial class Module1
         return __insecure_mbstowcs(*_Dest, _Source, _MaxCount);
     }
 
-    internal static unsafe std.x* InitFilePosition(std.x* position, int _Off)
+    internal static unsafe std.fpos* InitFilePosition(std.fpos* position, int _Off)
     {
         *(int*)position = _Off;
         *(long*)((byte*)position + 8) = 0L;
-        *(int*)((byte*)position + 16) = acg;
+        *(int*)((byte*)position + 16) = defaultState;
         return position;
     }
 }
