@@ -1,3 +1,5 @@
+using System.Runtime.InteropServices;
+
 internal partial class Module1
 {
     internal static unsafe StringTokenizerW* NextToken(StringTokenizerW* tokenizer, int unused)
@@ -42,7 +44,7 @@ internal partial class Module1
         return tokenizer;
     }
 
-    internal static unsafe StringTokenizerW* SetIncludeDelimiters(StringTokenizerW* tokenizer, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool enable)
+    internal static unsafe StringTokenizerW* SetIncludeDelimiters(StringTokenizerW* tokenizer, [MarshalAs(UnmanagedType.U1)] bool enable)
     {
         // The tokenizer is reset only when the flag changes, so setting the same value
         // again keeps the current position.
@@ -54,13 +56,13 @@ internal partial class Module1
         return tokenizer;
     }
 
-    internal static unsafe StringTokenizerW* SetSkipEmptyTokens(StringTokenizerW* tokenizer, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool enable)
+    internal static unsafe StringTokenizerW* SetSkipEmptyTokens(StringTokenizerW* tokenizer, [MarshalAs(UnmanagedType.U1)] bool enable)
     {
         *(bool*)((byte*)tokenizer + 73) = enable;
         return tokenizer;
     }
 
-    internal static unsafe StringTokenizerW* SetRequireTerminator(StringTokenizerW* tokenizer, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool enable)
+    internal static unsafe StringTokenizerW* SetRequireTerminator(StringTokenizerW* tokenizer, [MarshalAs(UnmanagedType.U1)] bool enable)
     {
         if (*((byte*)tokenizer + 74) != (enable ? 1 : 0))
         {
@@ -78,7 +80,7 @@ internal partial class Module1
         {
             uint found = Find(text, find, (uint)position);
             // The loop stops when the search result equals npos.
-            if ((int)found == *(int*)npos)
+            if (found == *npos)
             {
                 break;
             }
@@ -99,7 +101,7 @@ internal partial class Module1
         while (true)
         {
             uint found = FindFirstOf(text, find, (uint)position);
-            if ((int)found == *(int*)npos)
+            if (found == *npos)
             {
                 break;
             }
@@ -112,14 +114,13 @@ internal partial class Module1
         return count;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool LessNoCase(StringCompareNoCase* comparer, std.@string* one, std.@string* two)
     {
-        int result = _tcsicmp(CStr(one), CStr(two));
-        return result < 0;
+        return _tcsicmp(CStr(one), CStr(two)) < 0;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IteratorNotEqual(std.const_iterator* iterator, std.const_iterator* _Right)
     {
         return !IteratorEqual(iterator, _Right);
@@ -131,7 +132,7 @@ internal partial class Module1
         return iterator;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IteratorEqual(std.const_iterator* iterator, std.const_iterator* _Right)
     {
         // The container checks run only when the first field is not -4.
@@ -156,7 +157,7 @@ internal partial class Module1
         return __insecure_wcstombs(*_Dest, _Source, _MaxCount);
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsSameContainer(std._Iterator_base_secure* iterator, std._Iterator_base_secure* _Other)
     {
         return *(int*)iterator == *(int*)_Other;

@@ -19,8 +19,7 @@ namespace PrognosisRemoteLoader
                ObjectHandle oh = Activator.CreateInstanceFrom(assemblyFile , typeName, true , bfi, null , constructArgs,null ,null,null );
                // A type that does not implement IRemoteInterface yields null here rather than
                // throwing.
-               IRemoteInterface ri = oh.Unwrap() as IRemoteInterface ;
-               return ri ;
+               return oh.Unwrap() as IRemoteInterface ;
            }
            catch (Exception e) 
            {
